@@ -1,5 +1,6 @@
 // The jobs of the game, each played through the scripts as the example joins them: boot scene 0, let levelScript build the level, drive frames with keys.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -126,22 +127,23 @@ public class GameTests
         LoadLevel1();
         Press(KeyCode.E);
         Assert.False(TargetShown());
+        // both houses come into range together, the left one first in the list, then the right one is nearer
         Run(40, KeyCode.W);
-        Run(6, KeyCode.A);
+        Run(6, KeyCode.D);
         Run(30);
         (float, float) left = (8f, 16f);
         (float, float) right = (24f, 16f);
         Press(KeyCode.E);
         Assert.True(TargetShown());
-        Assert.Equal(left, At(Find("target")));
-        Press(KeyCode.E);
         Assert.Equal(right, At(Find("target")));
         Press(KeyCode.E);
         Assert.Equal(left, At(Find("target")));
-        Press(KeyCode.Q);
+        Press(KeyCode.E);
         Assert.Equal(right, At(Find("target")));
         Press(KeyCode.Q);
         Assert.Equal(left, At(Find("target")));
+        Press(KeyCode.Q);
+        Assert.Equal(right, At(Find("target")));
         Run(60, KeyCode.S);
         Run(30);
         Assert.False(TargetShown());
@@ -208,7 +210,7 @@ public class GameTests
         Assert.Equal(1f, Health(house));
 
         // at rest after its first move, an enemy stands within 0.8 of a square that is no wall or house
-        System.Collections.Generic.Dictionary<enemyScript, (float, float)> last = new System.Collections.Generic.Dictionary<enemyScript, (float, float)>();
+        Dictionary<enemyScript, (float, float)> last = new Dictionary<enemyScript, (float, float)>();
         for (int i = 0; i < 3600; i++)
         {
             Run(1);
