@@ -104,8 +104,8 @@ namespace UnityEngine
             {
                 for (int j = i + 1; j < circles.Count; j++)
                 {
-                    Vector3 d = circles[i].transform.position - circles[j].transform.position;
-                    if (Math.Sqrt(d.x * d.x + d.y * d.y) < circles[i].radius + circles[j].radius)
+                    // through Vector2, which leaves z out
+                    if (Vector3.Distance((Vector2)circles[i].transform.position, (Vector2)circles[j].transform.position) < circles[i].radius + circles[j].radius)
                     {
                         contacts.Add((circles[i], circles[j]));
                         if (!s_contacts.Contains((circles[i], circles[j])))
