@@ -165,6 +165,15 @@ public class GameTests
         Assert.InRange(RunUntil(() => !boulder), 29, 31);
         Press(KeyCode.Space);
         Assert.Single(Object.FindObjectsOfType<boulderScript>());
+
+        // the tenth hit of 10 brings the house to zero, and it dies
+        for (int i = 2; i < 10; i++)
+        {
+            Run(100);
+            Press(KeyCode.Space);
+        }
+        Run(100);
+        Assert.False(house);
     }
 
     [Fact]
@@ -174,6 +183,14 @@ public class GameTests
         float x = Find("player").position.x;
         Run(1, KeyCode.Space);
         boulderScript boulder = Assert.Single(Object.FindObjectsOfType<boulderScript>());
+        RunUntil(() => boulder.GetComponent<Animator>().state == "boulderExplodeAnim");
+        Assert.Equal(x + 6, boulder.transform.position.x, 2);
+        // stopped by drag, the player still faces the way it walked
+        Run(20, KeyCode.D);
+        Run(60);
+        x = Find("player").position.x;
+        Run(1, KeyCode.Space);
+        boulder = Assert.Single(Object.FindObjectsOfType<boulderScript>());
         RunUntil(() => boulder.GetComponent<Animator>().state == "boulderExplodeAnim");
         Assert.Equal(x + 6, boulder.transform.position.x, 2);
         RunUntil(() => Object.FindObjectsOfType<enemyScript>().Length > 0);

@@ -63,7 +63,7 @@ public class houseScript : MonoBehaviour {
     private void ClampHealth()
     {
         if (m_health > 100) m_health = 100;
-        else if (m_health < 0) 
+        else if (m_health <= 0) 
         { 
             m_health = 0;
             m_dead = true;

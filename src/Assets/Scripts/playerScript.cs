@@ -68,7 +68,10 @@ public class playerScript : MonoBehaviour {
 		Deaccelerate ();
 		Vector3 change = new Vector3 ((m_rightVel - m_leftVel) * Time.deltaTime, (m_upVel - m_downVel) * Time.deltaTime, 0.0f);
 		transform.position += change;
-		m_direction = change.normalized;
+		//Keep facing the last way moved when standing still
+		if (change.magnitude > 0.0f) {
+			m_direction = change.normalized;
+		}
 	}
 
 	void Accelerate ()
@@ -114,7 +117,7 @@ public class playerScript : MonoBehaviour {
 	float DragVel(float vel){
 		if(vel > 0){
 			vel -= m_drag * Time.deltaTime;
-			return vel;
+			return (vel > 0) ? vel : 0.0f;
 		}
 		return 0.0f;
 
