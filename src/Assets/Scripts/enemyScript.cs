@@ -174,7 +174,7 @@ public class enemyScript : MonoBehaviour {
 
     void ScaleHealthBar()
     {
-        m_healthBar.transform.localScale = new Vector3((float)(m_health * 0.01f), m_healthBar.transform.localScale.y, m_healthBar.transform.localScale.z);
+        m_healthBar.transform.localScale = new Vector3(m_health * 0.01f, m_healthBar.transform.localScale.y, m_healthBar.transform.localScale.z);
     }
 
     private void Die()
