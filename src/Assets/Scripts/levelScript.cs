@@ -44,7 +44,6 @@ public class levelScript : MonoBehaviour
             {
                 for (int j = 0; j < lines[i].Length; j++)
                 {
-                    string str = string.Empty + lines[i][j];
                     switch (lines[i][j])
                     {
                         case 'W':
