@@ -1,4 +1,4 @@
-// The jobs of the game, each played through the scripts as the example joins them: boot scene 0, let levelScript build the level, drive frames with keys.
+// What the game does, each part played through the scripts as the example joins them: boot scene 0, let levelScript build the level, drive frames with keys.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
